@@ -1,0 +1,17 @@
+using VALRELIO.Auth.Core.Adapter;
+namespace VALRELIO.Auth.Adapter.DataClient
+{
+    /// <summary>
+    /// 数据源Adapter创建工厂
+    /// </summary>
+    [AdapterFactory("DataClientAdapter")]
+    public class DBAdapterFactory : IResAdapterFactory
+    {
+        public IResAdapter GetAdapter(string serializestr, string scenarios)
+        {
+            var adapter = new DataClientDataAdapter(serializestr, scenarios);
+
+            return adapter;
+        }
+    }
+}
