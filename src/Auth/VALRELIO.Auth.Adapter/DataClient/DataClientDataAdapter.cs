@@ -383,7 +383,7 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
             var contact = new StringBuilder();
 
-            contact.AppendFormat(@"SELECT TOP {0} OFFSET {1} * FROM ({3}) as ListGrid WHERE {2}", pageSize, pageIndex, (string.IsNullOrEmpty(expression) ? "1=1" : expression), DataInfo.MasterSql);
+            contact.AppendFormat(@"SELECT * FROM ({3}) as ListGrid WHERE {2} LIMIT {0} OFFSET {1}", pageSize, pageSize * pageIndex, (string.IsNullOrEmpty(expression) ? "1=1" : expression), DataInfo.MasterSql);
 
             var dvData = this.InnerExecuteDataSet(contact.ToString()).Tables[0].DefaultView;
 

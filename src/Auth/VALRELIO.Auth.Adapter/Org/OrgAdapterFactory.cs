@@ -31,7 +31,7 @@ namespace VALRELIO.Auth.Adapter.Org
                         }
                 }
             }
-            return base.GetAdapter(deserializeStr, scenarios);
+            return GetEntityAdapter(JsonSerializer.ToObject(new DeserializeInfo(), deserializeStr), scenarios);
         }
 
         #endregion
