@@ -42,21 +42,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
             return file;
         }
 
-        private static DataClientDataAdapter Single()
-        {
-            var contract = new
-            {
-                DataSourceName = Db,
-                RelationType = 1,
-                MasterSql = "SELECT * FROM master",
-                MasterTableIdKeyWord = "ID",
-                MasterTableNameKeyWord = "NAME",
-                ColumnInfos = new[] { new { Key = "CODE", Value = "1", DisplayName = "编码" }, new { Key = "SORT", Value = "0", DisplayName = "排序" } }
-            };
-            return (DataClientDataAdapter)GetAdapter("DataClientAdapter", System.Text.Json.JsonSerializer.Serialize(contract), null);
-        }
-
-        private static DataClientDataAdapter Tree(int relationType, bool masterIsFirst)
+        private static DataClientDataAdapter Adapter(int relationType, bool isTree, bool masterIsFirst)
         {
             var contract = new
             {
@@ -68,7 +54,8 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
                 MasterTableParentIdKeyWord = "PID",
                 MasterSortName = "SORT",
                 HasChild = "LEAF",
-                MsterTableIsTree = true,
+                MsterTableIsTree = isTree,
+                ColumnInfos = new[] { new { Key = "CODE", Value = "1", DisplayName = "编码" }, new { Key = "SORT", Value = "0", DisplayName = "排序" } },
                 ChildSql = "SELECT * FROM detail",
                 DetailIdKeyWord = "DID",
                 DetailTableNameKeyWord = "DNAME",
@@ -87,7 +74,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void J1_SingleListGivesEveryRowAsLeafAndItsMetaInfo()
         {
-            var adapter = Single();
+            var adapter = Adapter(1, false, true);
 
             var roots = adapter.GetRootResource();
             Assert.Equal("1,2,3,4,5", Ids(roots));
@@ -109,7 +96,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void J2_TreeRootsAndChildrenAreOrderedWithLeafFlagFromColumn()
         {
-            var adapter = Tree(4, true);
+            var adapter = Adapter(4, true, true);
 
             var roots = adapter.GetRootResource();
             Assert.Equal("2,1,5", Ids(roots));
@@ -123,11 +110,11 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void J3_MasterDetailChildrenHoldDetailRowsInTheGivenOrder()
         {
-            var children = Tree(2, true).GetChildResources("Master", "1", 1);
+            var children = Adapter(2, true, true).GetChildResources("Master", "1", 1);
             Assert.Equal("4,3,d1", Ids(children));
             Assert.True(children[2].IsLeaf && children[2].Type == "Detail" && children[2].Name == "Detail 1");
 
-            var adapter = Tree(2, false);
+            var adapter = Adapter(2, true, false);
             Assert.Equal("d1,4,3", Ids(adapter.GetChildResources("Master", "1", 1)));
 
             var details = adapter.GetChildResources("Detail", "d1", 2);
@@ -140,7 +127,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void J4_GridPagesFilterByExpressionAndCountPagesFromZero()
         {
-            var adapter = Single();
+            var adapter = Adapter(1, false, true);
 
             var page = adapter.GetPageGridFormatter().GetListByPageIndex(null, null, 2, 1);
             var rows = ((DataView)page.data).Cast<DataRowView>().Select(r => r["ID"].ToString());
@@ -157,7 +144,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void J5_TreeFormatterGivesTheSameRootsAndChildren()
         {
-            var formatter = ((ITreeViewFormatAble)Tree(2, true)).GetTreeFormatter();
+            var formatter = ((ITreeViewFormatAble)Adapter(2, true, true)).GetTreeFormatter();
 
             Assert.Equal("2,1,5", Ids(formatter.GetRootResource()));
             Assert.Equal("4,3,d1", Ids(formatter.GetChildResources("Master", "1", 1)));
