@@ -91,6 +91,9 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
 
             Assert.Equal("名称", adapter.GetAuthMetaData().Name);
             Assert.Empty(adapter.GetScriptFunctions());
+
+            adapter.SetAuthDataItemCode("Store");
+            Assert.Equal("Store", ((IResAdapter)adapter).AuthDataItemCode);
         }
 
         [Fact]
@@ -113,6 +116,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
             var children = Adapter(2, true, true).GetChildResources("Master", "1", 1);
             Assert.Equal("4,3,d1", Ids(children));
             Assert.True(children[2].IsLeaf && children[2].Type == "Detail" && children[2].Name == "Detail 1");
+            Assert.Equal("4,3,d1", Ids(Adapter(8, true, true).GetChildResources("Master", "1", 1)));
 
             var adapter = Adapter(2, true, false);
             Assert.Equal("d1,4,3", Ids(adapter.GetChildResources("Master", "1", 1)));

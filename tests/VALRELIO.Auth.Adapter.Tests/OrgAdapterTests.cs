@@ -51,6 +51,8 @@ namespace VALRELIO.Auth.Adapter.Tests
             Assert.Equal(2, roots.Count);
             Assert.All(roots, r => Assert.True(r.IsLeaf && r.Type == "VALRELIO.Org.DeptLevelType"));
             Assert.Empty(adapter.GetChildResources(roots[0].Type, "1", 1));
+            Assert.Equal("二级部门", adapter.GetRootResource("Id:ID;Value:Name;", null)[1].Name);
+            Assert.Equal(2, adapter.GetRootResource("", null).Count);
 
             Assert.Equal("二级部门", ((DeptLevelType)adapter.GetGridFormatter().GetList()[1]).Value);
             Assert.Equal(new[] { "Id", "Value" }, adapter.GetMetaInfoList().Items.Select(i => i.Name));

@@ -173,7 +173,7 @@ namespace VALRELIO.Auth.Adapter.DataClient
                 }
 
                 //添加主子关系
-                if (this.DataInfo.RelationType == DataRelationType.MasterDetail)
+                if (this.DataInfo.RelationType == DataRelationType.MasterDetail || this.DataInfo.RelationType == DataRelationType.TreeMasterDetail)
                 {
                     sql.Clear();
 
@@ -441,7 +441,7 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
         string IResAdapter.AuthDataItemCode
         {
-            get { return null; }
+            get { return this.authDataItemCode; }
         }
 
         bool IResAdapter.SupportFunctionLoader

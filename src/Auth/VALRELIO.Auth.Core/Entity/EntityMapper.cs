@@ -15,7 +15,7 @@ namespace VALRELIO.Auth.Entity
         {
             var result = new T();
 
-            var pairs = mapping == null ? typeof(T).GetProperties().Select(p => p.Name + ":" + p.Name) : mapping.Split(';');
+            var pairs = string.IsNullOrEmpty(mapping) ? typeof(T).GetProperties().Select(p => p.Name + ":" + p.Name) : mapping.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (var pair in pairs)
             {
