@@ -7,11 +7,9 @@ namespace VALRELIO.Auth.Adapter.DataClient
     [AdapterFactory("DataClientAdapter")]
     public class DBAdapterFactory : IResAdapterFactory
     {
-        public IResAdapter GetAdapter(string serializestr, string scenarios)
+        public IResAdapter GetAdapter(string serializeStr, string scenarios)
         {
-            var adapter = new DataClientDataAdapter(serializestr, scenarios);
-
-            return adapter;
+            return new DataClientDataAdapter(serializeStr, scenarios);
         }
     }
 }

@@ -65,18 +65,17 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
         protected override void DeserializeByStr(string deserializeStr)
         {
-            var info = JsonSerializer.ToObject(new DataJsonContract(), deserializeStr);
-            this.DataInfo = info;
+            this.DataInfo = JsonSerializer.ToObject(new DataJsonContract(), deserializeStr);
         }
 
-        public void SetScenarios(string Scenarios)
+        public void SetScenarios(string scenarios)
         {
-            base.scenarios = Scenarios;
+            base.scenarios = scenarios;
         }
 
-        private string GetReaderInfo(string defValue ,DataRow dr,params string[] ColumName)
+        private string GetReaderInfo(string defValue ,DataRow dr,params string[] columnNames)
         {
-            foreach (string item in ColumName)
+            foreach (string item in columnNames)
             {
                 if(item != null && dr.Table.Columns.Contains(item))
                 {
@@ -96,21 +95,20 @@ namespace VALRELIO.Auth.Adapter.DataClient
             using (var sqlHelper = GSqlDataAccessFactory.GetDataAccess(this.DataInfo.DataSourceName))
             {
                 sqlHelper.OpenDatabase();
-                var ds = sqlHelper.SelectDataSet(sql);
-                return ds;
+                return sqlHelper.SelectDataSet(sql);
             }
         }
 
         private List<AuthResEntity> InnerExecute(string sql)
         {
 
-            var restult = new List<AuthResEntity>();
+            var result = new List<AuthResEntity>();
 
-            var masterDs = InnerExecuteDataSet(sql);
+            var dataSet = InnerExecuteDataSet(sql);
 
-            if (masterDs.Tables.Count>0)
+            if (dataSet.Tables.Count>0)
             {
-                foreach (DataRow item in masterDs.Tables[0].Rows)
+                foreach (DataRow item in dataSet.Tables[0].Rows)
                 {
                     var info = new AuthResEntity();
 
@@ -124,16 +122,16 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
                     info.IsLeaf = (isleaf == "1" || isleaf.ToLower() == "true");
 
-                    if (masterDs.Tables[0].Columns.Contains(Type))
+                    if (dataSet.Tables[0].Columns.Contains(Type))
                     {
                         info.Type = GetReaderInfo(string.Empty, item, Type);
                     }
 
-                    restult.Add(info);
+                    result.Add(info);
                 }
 
             }
-            return restult;
+            return result;
         }
 
 
@@ -166,9 +164,9 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
                     master = InnerExecute(sql.ToString());
 
-                    master.ForEach((action) =>
+                    master.ForEach((item) =>
                     {
-                        action.Type = Master;
+                        item.Type = Master;
                     });
                 }
 
@@ -195,9 +193,9 @@ namespace VALRELIO.Auth.Adapter.DataClient
                         });
                     }
 
-                    detail.ForEach((action) =>
+                    detail.ForEach((item) =>
                     {
-                        action.Type = Detail;
+                        item.Type = Detail;
                     });
 
                 }
@@ -217,9 +215,9 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
                 detail = InnerExecute(sql.ToString());
 
-                detail.ForEach((action) =>
+                detail.ForEach((item) =>
                 {
-                    action.Type = Detail;
+                    item.Type = Detail;
                 });
             }
             else
@@ -265,18 +263,18 @@ namespace VALRELIO.Auth.Adapter.DataClient
 
             if (!this.DataInfo.DetailTableIsTree && !this.DataInfo.MsterTableIsTree)
             {
-                result.ForEach((action) => { action.IsLeaf = true; });
+                result.ForEach((item) => { item.IsLeaf = true; });
             }
 
             if (this.DataInfo.DetailTableIsTree)
             {
-                result.ForEach((action) => { action.IsLeaf = false; });
+                result.ForEach((item) => { item.IsLeaf = false; });
             }
 
 
-            result.ForEach((action) =>
+            result.ForEach((item) =>
             {
-                action.Type = DataClientDataAdapter.Master;
+                item.Type = DataClientDataAdapter.Master;
             });
 
             return result;
@@ -286,42 +284,42 @@ namespace VALRELIO.Auth.Adapter.DataClient
         {
             var infos = new GTPDBPropertyInfoCollection("$DataClient");
 
-            var mmms =  GetRootResource();
+            var roots = GetRootResource();
 
             bool isTree = DataInfo.RelationType == DataRelationType.TreeMasterDetail || DataInfo.RelationType == DataRelationType.MasterDetail;
 
-            foreach (var item in mmms)
+            foreach (var item in roots)
             {
                 var key = isTree ? "NAME" : this.DataInfo.MasterTableNameKeyWord;
 
-                var mm = new GTPDBPropertyInfo(infos, key);
+                var propertyInfo = new GTPDBPropertyInfo(infos, key);
 
-                mm.displayName = isTree ? "Name" : this.DataInfo.MasterTableNameKeyWord;
+                propertyInfo.displayName = isTree ? "Name" : this.DataInfo.MasterTableNameKeyWord;
 
-                mm.isExtData = false;
+                propertyInfo.isExtData = false;
 
-                mm.IsLeafNode = item.IsLeaf;
+                propertyInfo.IsLeafNode = item.IsLeaf;
 
-                mm.isVisible = true;
+                propertyInfo.isVisible = true;
 
-                infos.Add(mm);
+                infos.Add(propertyInfo);
             }
 
             if (DataInfo.RelationType == DataRelationType.Single)
             {
                 foreach (var item in DataInfo.ColumnInfos)
                 {
-                    var mm = new GTPDBPropertyInfo(infos, item.Key);
+                    var propertyInfo = new GTPDBPropertyInfo(infos, item.Key);
 
-                    mm.displayName = item.DisplayName;
+                    propertyInfo.displayName = item.DisplayName;
 
-                    mm.isExtData = true;
+                    propertyInfo.isExtData = true;
 
-                    mm.IsLeafNode = true;
+                    propertyInfo.IsLeafNode = true;
 
-                    mm.isVisible = item.Value == "1" || item.Value.ToLower() == "true";
+                    propertyInfo.isVisible = item.Value == "1" || item.Value.ToLower() == "true";
 
-                    infos.Add(mm);
+                    infos.Add(propertyInfo);
                 }
                 infos.queryable = true;
 
@@ -381,11 +379,11 @@ namespace VALRELIO.Auth.Adapter.DataClient
         {
             var result = new PageInfo();
 
-            var contact = new StringBuilder();
+            var sql = new StringBuilder();
 
-            contact.AppendFormat(@"SELECT * FROM ({3}) as ListGrid WHERE {2} LIMIT {0} OFFSET {1}", pageSize, pageSize * pageIndex, (string.IsNullOrEmpty(expression) ? "1=1" : expression), DataInfo.MasterSql);
+            sql.AppendFormat(@"SELECT * FROM ({3}) as ListGrid WHERE {2} LIMIT {0} OFFSET {1}", pageSize, pageSize * pageIndex, (string.IsNullOrEmpty(expression) ? "1=1" : expression), DataInfo.MasterSql);
 
-            var dvData = this.InnerExecuteDataSet(contact.ToString()).Tables[0].DefaultView;
+            var dvData = this.InnerExecuteDataSet(sql.ToString()).Tables[0].DefaultView;
 
             result.data = dvData;
 
