@@ -84,7 +84,7 @@ namespace VALRELIO.Auth.Adapter.Entity
             return new List<object>();
         }
 
-        protected virtual IList queryEntitlyList(string queryTypeValue, string fileterExpression)
+        protected virtual IList queryEntitlyList(string queryTypeValue, string filterExpression)
         {
             return getEntityList();
         }

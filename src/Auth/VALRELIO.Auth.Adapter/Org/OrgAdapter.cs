@@ -66,9 +66,9 @@ namespace VALRELIO.Auth.Adapter.Org
                 
                 var list = gridFormatter.GetList();
 
-                foreach (var mm in list)
+                foreach (var item in list)
                 {
-                    var resInfo = VALRELIO.Auth.Entity.EntityMapper.GetEntity<AuthResEntity>(mm, "Id:ID;Value:Name");
+                    var resInfo = VALRELIO.Auth.Entity.EntityMapper.GetEntity<AuthResEntity>(item, "Id:ID;Value:Name");
                     resInfo.ID = "#"+ resInfo.ID;
 	                result.Add(resInfo);
             	    
@@ -82,7 +82,7 @@ namespace VALRELIO.Auth.Adapter.Org
         {
             if (value.Trim().ToLower().IndexOf("getcurrentuserlevelxdept:") >= 0)
             {
-                return "GetCurrentUserLevelXDept(\'" + optInfo.ObjectId + "','" + (int)optInfo.ObjectType + "\'," + int.Parse(value.Split(':')[1].Trim()) + ")";
+                return "GetCurrentUserLevelXDept('" + optInfo.ObjectId + "','" + (int)optInfo.ObjectType + "'," + int.Parse(value.Split(':')[1].Trim()) + ")";
             }
             switch (value.Trim().ToLower())
             {
@@ -116,9 +116,9 @@ namespace VALRELIO.Auth.Adapter.Org
             return ExcuteList("GetChildDepts", new object[] { long.Parse(parentid), false, false, false });
         }
 
-        protected override IList queryEntitlyList(string queryTypeValue, string fileterExpression)
+        protected override IList queryEntitlyList(string queryTypeValue, string filterExpression)
         {
-            return ExcuteList("GetDeptsByStr", new object[] { fileterExpression, false });
+            return ExcuteList("GetDeptsByStr", new object[] { filterExpression, false });
         }
         #endregion
     }
