@@ -72,7 +72,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         }
 
         [Fact]
-        public void J1_SingleListGivesEveryRowAsLeafAndItsMetaInfo()
+        public void SingleListGivesEveryRowAsLeafAndItsMetaInfo()
         {
             var adapter = Adapter(1, false, true);
 
@@ -97,7 +97,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         }
 
         [Fact]
-        public void J2_TreeRootsAndChildrenAreOrderedWithLeafFlagFromColumn()
+        public void TreeRootsAndChildrenAreOrderedWithLeafFlagFromColumn()
         {
             var adapter = Adapter(4, true, true);
 
@@ -111,7 +111,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         }
 
         [Fact]
-        public void J3_MasterDetailChildrenHoldDetailRowsInTheGivenOrder()
+        public void MasterDetailChildrenHoldDetailRowsInTheGivenOrder()
         {
             var children = Adapter(2, true, true).GetChildResources("Master", "1", 1);
             Assert.Equal("4,3,d1", Ids(children));
@@ -129,7 +129,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         }
 
         [Fact]
-        public void J4_GridPagesFilterByExpressionAndCountPagesFromZero()
+        public void GridPagesFilterByExpressionAndCountPagesFromZero()
         {
             var adapter = Adapter(1, false, true);
 
@@ -146,7 +146,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         }
 
         [Fact]
-        public void J5_TreeFormatterGivesTheSameRootsAndChildren()
+        public void TreeFormatterGivesTheSameRootsAndChildren()
         {
             var formatter = ((ITreeViewFormatAble)Adapter(2, true, true)).GetTreeFormatter();
 

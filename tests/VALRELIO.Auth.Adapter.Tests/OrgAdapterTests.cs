@@ -43,7 +43,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J6_EntityAdapterListsAnyTypeFlat()
+        public void EntityAdapterListsAnyTypeFlat()
         {
             var adapter = (EntityAdapter)DataClientAdapterTests.GetAdapter("EntityAdapter", "{\"TypeName\":\"valrelio.org.deptleveltype\"}", null);
 
@@ -62,7 +62,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J7_FactoryDispatchesByResTypeAndTypeName()
+        public void FactoryDispatchesByResTypeAndTypeName()
         {
             Assert.IsType<OrgAdapter>(Org("{\"ResType\":0}"));
             Assert.IsType<UserAdapter>(Org("{\"ResType\":1}"));
@@ -76,7 +76,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J8_DepartmentTreeComesFromRootAndChildDepts()
+        public void DepartmentTreeComesFromRootAndChildDepts()
         {
             var adapter = (OrgAdapter)Org("{\"ResType\":0}");
 
@@ -91,7 +91,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J9_OptDefinedAddsTheRelatedRootAndLevelTypes()
+        public void OptDefinedAddsTheRelatedRootAndLevelTypes()
         {
             var adapter = (OrgAdapter)Org("{\"ResType\":0}", "optdefined");
 
@@ -109,7 +109,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J10_SearchPageListsMatchingDepartments()
+        public void SearchPageListsMatchingDepartments()
         {
             var adapter = (OrgAdapter)Org("{\"ResType\":0}");
 
@@ -124,7 +124,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         [InlineData("currentAndSubDept", "CurrentAndSubDept('u1','1')")]
         [InlineData("GetCurrentUserLevelXDept: 2", "GetCurrentUserLevelXDept('u1','1',2)")]
         [InlineData("OtherFunction", "OtherFunction")]
-        public void J11_ScriptFunctionsAreFormattedWithTheOperator(string value, string expected)
+        public void ScriptFunctionsAreFormattedWithTheOperator(string value, string expected)
         {
             var optInfo = new OptInfo { ObjectId = "u1", ObjectType = OptObjectType.Dept };
 
@@ -132,7 +132,7 @@ namespace VALRELIO.Auth.Adapter.Tests
         }
 
         [Fact]
-        public void J12_UsersPageAndRoleDefinedChildMetaInfo()
+        public void UsersPageAndRoleDefinedChildMetaInfo()
         {
             var page = ((UserAdapter)Org("{\"ResType\":1}")).GetPageGridFormatter().GetListByPageIndex(null, "", 2, 1);
             Assert.Equal(new[] { "王五" }, ((IList)page.data).Cast<UserRel>().Select(u => u.Name));
