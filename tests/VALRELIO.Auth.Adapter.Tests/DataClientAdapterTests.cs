@@ -42,7 +42,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
             return file;
         }
 
-        private static DataClientDataAdapter Adapter(int relationType, bool isTree, bool masterIsFirst)
+        private static DataClientDataAdapter Adapter(DataRelationType relationType, bool isTree, bool masterIsFirst)
         {
             var contract = new
             {
@@ -74,7 +74,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void SingleListGivesEveryRowAsLeafAndItsMetaInfo()
         {
-            var adapter = Adapter(1, false, true);
+            var adapter = Adapter(DataRelationType.Single, false, true);
 
             var roots = adapter.GetRootResource();
             Assert.Equal("1,2,3,4,5", Ids(roots));
@@ -99,7 +99,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void TreeRootsAndChildrenAreOrderedWithLeafFlagFromColumn()
         {
-            var adapter = Adapter(4, true, true);
+            var adapter = Adapter(DataRelationType.TreeMaster, true, true);
 
             var roots = adapter.GetRootResource();
             Assert.Equal("2,1,5", Ids(roots));
@@ -113,12 +113,12 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void MasterDetailChildrenHoldDetailRowsInTheGivenOrder()
         {
-            var children = Adapter(2, true, true).GetChildResources("Master", "1", 1);
+            var children = Adapter(DataRelationType.MasterDetail, true, true).GetChildResources("Master", "1", 1);
             Assert.Equal("4,3,d1", Ids(children));
             Assert.True(children[2].IsLeaf && children[2].Type == "Detail" && children[2].Name == "Detail 1");
-            Assert.Equal("4,3,d1", Ids(Adapter(8, true, true).GetChildResources("Master", "1", 1)));
+            Assert.Equal("4,3,d1", Ids(Adapter(DataRelationType.TreeMasterDetail, true, true).GetChildResources("Master", "1", 1)));
 
-            var adapter = Adapter(2, true, false);
+            var adapter = Adapter(DataRelationType.MasterDetail, true, false);
             Assert.Equal("d1,4,3", Ids(adapter.GetChildResources("Master", "1", 1)));
 
             var details = adapter.GetChildResources("Detail", "d1", 2);
@@ -131,7 +131,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void GridPagesFilterByExpressionAndCountPagesFromZero()
         {
-            var adapter = Adapter(1, false, true);
+            var adapter = Adapter(DataRelationType.Single, false, true);
 
             var page = adapter.GetPageGridFormatter().GetListByPageIndex(null, null, 2, 1);
             var rows = ((DataView)page.data).Cast<DataRowView>().Select(r => r["ID"].ToString());
@@ -148,7 +148,7 @@ INSERT INTO detail VALUES ('d1', 'Detail 1', '1', NULL), ('d2', 'Detail 2', NULL
         [Fact]
         public void TreeFormatterGivesTheSameRootsAndChildren()
         {
-            var formatter = ((ITreeViewFormatAble)Adapter(2, true, true)).GetTreeFormatter();
+            var formatter = ((ITreeViewFormatAble)Adapter(DataRelationType.MasterDetail, true, true)).GetTreeFormatter();
 
             Assert.Equal("2,1,5", Ids(formatter.GetRootResource()));
             Assert.Equal("4,3,d1", Ids(formatter.GetChildResources("Master", "1", 1)));
